@@ -72,20 +72,11 @@ namespace KNmDisprBD
                     return tempVar2;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                // The timeout is handled the same way, so an update whose first attempt did reach
-                // the server may be applied twice.
-                InicializaServer();
-                object tempVar3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (tempVar3 == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return tempVar3;
-                }
+                // A timed-out update may already have been applied by the server, so it is not sent
+                // again. The caller gets the inactivity text.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             {
@@ -514,8 +505,7 @@ namespace KNmDisprBD
             catch (System.ServiceModel.CommunicationException)
             {
                 // The input is cast again here because data_in from the try block is out of scope
-                // in the catch block. A timeout or lost connection re-runs the SQL once after
-                // logging in again.
+                // in the catch block. A lost connection re-runs the SQL once after logging in again.
                 InicializaServer();
                 object[] data_in = (object[])pDataIN;
 
@@ -524,15 +514,10 @@ namespace KNmDisprBD
                 pDataOUT = data_out;
                 return tempreturn2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] data_in = (object[])pDataIN;
-
-                object[] data_out;
-                int tempreturn3 = com.EjecutarSQL(data_in, out data_out, out pStError);
-                pDataOUT = data_out;
-                return tempreturn3;
+                // The server may already have run the timed-out statement, so it is not run again.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {

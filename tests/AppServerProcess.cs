@@ -53,6 +53,14 @@ namespace KNmDisprBD.Tests
             process.WaitForExit();
         }
 
+        /// <summary>
+        /// Sends the server a signal, such as STOP, which pauses it.
+        /// </summary>
+        public void Signal(string signal)
+        {
+            Process.Start("kill", $"-{signal} {process.Id}").WaitForExit();
+        }
+
         public void Dispose()
         {
             Kill();
