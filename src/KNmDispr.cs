@@ -548,8 +548,10 @@ namespace KNmDisprBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Each call replaces the channel without closing the old one. Only the current channel
-            // is closed in Dispose.
+            // Each call replaces the channel and aborts the old one, which is faulted after a lost
+            // connection and could not be closed.
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
