@@ -10,7 +10,7 @@ namespace KNmDisprBD
         /// This must be called first. It stores the server arguments, which are reused on every
         /// reconnect.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// Input and output are COM variants holding object arrays.
         /// </summary>

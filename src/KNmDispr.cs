@@ -26,8 +26,8 @@ namespace KNmDisprBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmDispr()
         {
@@ -535,7 +535,7 @@ namespace KNmDisprBD
         {
             // If Set_Appserver or ProgramLogin never ran, the saved values are null and the replay
             // fails.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -543,16 +543,16 @@ namespace KNmDisprBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             // Each call replaces the channel and aborts the old one, which is faulted after a lost
             // connection and could not be closed.
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerService>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

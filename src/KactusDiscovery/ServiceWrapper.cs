@@ -4,14 +4,13 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Builds the WCF client channel of contract T for the application server at
-    /// net.tcp://valueA:valueB/, where valueA is the host name and valueB the port. The binding
-    /// carries a session, which the contract requires.
+    /// net.tcp://host:port/. The binding carries a session, which the contract requires.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             Channel = factory.CreateChannel();
         }
 
