@@ -98,7 +98,7 @@ namespace KNmDisprBD
             }
             object[] Params_Object;
             // A scalar param is wrapped in a one-element array. For example, 5 is sent as { 5 }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 Params_Object = (object[])Params;
             }
@@ -372,15 +372,15 @@ namespace KNmDisprBD
             {
                 // The message is the exception type name, two spaces, then the inactivity text.
                 // Nothing is retried for the server-date call or the calls below it.
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + ex.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -396,15 +396,15 @@ namespace KNmDisprBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + ex.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -424,15 +424,15 @@ namespace KNmDisprBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + ex.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -441,8 +441,7 @@ namespace KNmDisprBD
             try
             {
                 object[] p_data_in = (object[])pDataIN;
-                int tempreturn = com.GenerarRMT(p_data_in);
-                return tempreturn;
+                return com.GenerarRMT(p_data_in);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -450,15 +449,15 @@ namespace KNmDisprBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + ex.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -475,15 +474,15 @@ namespace KNmDisprBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException("" + ex.GetType().FullName + "  " + ex.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -569,7 +568,7 @@ namespace KNmDisprBD
                 if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
                     ((System.ServiceModel.IClientChannel)com).Abort();
                 else
-                    ((System.ServiceModel.ICommunicationObject)(System.ServiceModel.IClientChannel)com).Close();
+                    ((System.ServiceModel.IClientChannel)com).Close();
             }
         }
 
