@@ -31,7 +31,7 @@ namespace KNmDisprBD.Tests
             server.Start();
 
             string message = Assert.Throws<COMException>(() => dispatcher.BuscarFechaServidor()).Message;
-            Assert.Matches(@"^System\.ServiceModel\.\w+Exception  El tiempo de inactividad ha sido superado, por favor ingrese nuevamente$", message);
+            Assert.Matches(@"^System\.ServiceModel\.\w+Exception  " + Inactivity + "$", message);
 
             object parameters = "", ownerData = null;
             Assert.Throws<COMException>(() => dispatcher.AS_Execute("Procesos", "cmd", ref parameters, ref ownerData));
